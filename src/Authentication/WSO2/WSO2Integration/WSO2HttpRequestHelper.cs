@@ -1,0 +1,43 @@
+using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json;
+using GALREVAN.Framework.ApiUtils.Utils;
+using GALREVAN.Framework.Business;
+using GALREVAN.Identity.WSO2IS.Business;
+using System;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace GALREVAN.Authentication.WSO2.WSO2Integration
+{
+    public class WSO2HttpRequestHelper : DefaultHttpRequestHelper, IHttpRequestHelper
+    {
+        private readonly IHttpContextAccessor _httpContextAccessor;
+        private readonly IWSO2Service _wso2Service;
+
+        public WSO2HttpRequestHelper(IWSO2Service wso2Service, IHttpContextAccessor httpContextAccessor): base(httpContextAccessor)
+        {
+            _wso2Service = wso2Service;
+            _httpContextAccessor = httpContextAccessor;
+        }
+
+        public override async Task<RequestUser> GetCurrentUser()
+        {
+            var request = _httpContextAccessor?.HttpContext?.Request;
+            if (request.Headers.TryGetValue("X-JWT-Assertion", out var jwtToken)) {
+                var jwtPayload = jwtToken.ToString().Split(".")[1].Replace('-', '+').Replace('_', '/');
+                jwtPayload = jwtPayload.PadRight(jwtPayload.Length + (4 - jwtPayload.Length % 4) % 4, '=');
+                var jwtBytes = Convert.FromBase64String(jwtPayload);
+                var jwtPayloadStr = Encoding.UTF8.GetString(jwtBytes);
+                var claimsFromJwt = JsonConvert.DeserializeObject<WSO2Claims>(jwtPayloadStr);
+                var username = claimsFromJwt.UserName;
+                var applicationCode = claimsFromJwt.ApplicationCode;
+
+                request.Headers.TryGetValue("X-ApplicationId", out var headerApplicationId);
+                
+                return await _wso2Service.GetUserInfo(username, applicationCode, headerApplicationId);
+            }
+
+            return await base.GetCurrentUser();
+        }
+    }
+}
