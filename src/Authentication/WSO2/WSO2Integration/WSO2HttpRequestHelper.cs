@@ -1,10 +1,7 @@
 using Microsoft.AspNetCore.Http;
-using Newtonsoft.Json;
 using GALREVAN.Framework.ApiUtils.Utils;
 using GALREVAN.Framework.Business;
 using GALREVAN.Identity.WSO2IS.Business;
-using System;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace GALREVAN.Authentication.WSO2.WSO2Integration
@@ -24,11 +21,7 @@ namespace GALREVAN.Authentication.WSO2.WSO2Integration
         {
             var request = _httpContextAccessor?.HttpContext?.Request;
             if (request.Headers.TryGetValue("X-JWT-Assertion", out var jwtToken)) {
-                var jwtPayload = jwtToken.ToString().Split(".")[1].Replace('-', '+').Replace('_', '/');
-                jwtPayload = jwtPayload.PadRight(jwtPayload.Length + (4 - jwtPayload.Length % 4) % 4, '=');
-                var jwtBytes = Convert.FromBase64String(jwtPayload);
-                var jwtPayloadStr = Encoding.UTF8.GetString(jwtBytes);
-                var claimsFromJwt = JsonConvert.DeserializeObject<WSO2Claims>(jwtPayloadStr);
+                var claimsFromJwt = WSO2Claims.FromJwt(jwtToken);
                 var username = claimsFromJwt.UserName;
                 var applicationCode = claimsFromJwt.ApplicationCode;
 

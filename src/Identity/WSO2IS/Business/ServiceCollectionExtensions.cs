@@ -32,6 +32,7 @@ namespace GALREVAN.Identity.WSO2IS.Business
             services.AddScoped<IUserTokenProvider, WSO2ISUserTokenProvider>();
             services.AddScoped<IRoleService, WSO2ISRoleService>();
             services.AddScoped<IUserService, WSO2ISUserService>();
+            services.AddScoped<IRightService, WSO2ISRightService>();
 
             return services;
         }

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Text;
 using Newtonsoft.Json;
 
 namespace GALREVAN.Identity.WSO2IS.Business
@@ -13,6 +15,16 @@ namespace GALREVAN.Identity.WSO2IS.Business
 
         [JsonProperty(PropertyName = "http://wso2.org/claims/enduser")]
         public string DefaultUserName { get; set; }
+
+        public static WSO2Claims FromJwt(string jwtToken)
+        {
+            var jwtPayload = jwtToken.ToString().Split(".")[1].Replace('-', '+').Replace('_', '/');
+            jwtPayload = jwtPayload.PadRight(jwtPayload.Length + (4 - jwtPayload.Length % 4) % 4, '=');
+            var jwtBytes = Convert.FromBase64String(jwtPayload);
+            var jwtPayloadStr = Encoding.UTF8.GetString(jwtBytes);
+            var claimsFromJwt = JsonConvert.DeserializeObject<WSO2Claims>(jwtPayloadStr);
+            return claimsFromJwt;
+        }
     }
 
     public class WSO2AccessTokenResponse
