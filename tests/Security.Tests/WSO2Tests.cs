@@ -1,8 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -13,118 +9,136 @@ using GALREVAN.Identity.Business.Authentication;
 using GALREVAN.Identity.Models.UserModels;
 using GALREVAN.Identity.WSO2IS.Business;
 using GALREVAN.Identity.WSO2IS.Business.Authentication;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace Security.Tests
+namespace Security.Tests;
+
+public static class TestSetup
 {
-    public static class TestSetup
+    public static readonly Guid ApplicationId = Guid.NewGuid(), AliceId = Guid.NewGuid();
+
+    public static IConfiguration Configuration(string authorizationUri = "http://127.0.0.1:1", string password = "secret")
     {
-        public static readonly Guid ApplicationId = Guid.NewGuid();
-        public static readonly Guid AliceId = Guid.NewGuid();
-
-        public static IConfiguration Configuration(string authorizationUri = "http://127.0.0.1:1", string password = "secret") =>
-            new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
-            {
-                ["Users:0:Id"] = AliceId.ToString(), ["Users:0:ApplicationId"] = ApplicationId.ToString(), ["Users:0:UserName"] = "alice",
-                ["Users:1:Id"] = Guid.NewGuid().ToString(), ["Users:1:ApplicationId"] = ApplicationId.ToString(), ["Users:1:UserName"] = "bob",
-                ["Roles:0:ApplicationId"] = ApplicationId.ToString(), ["Roles:0:Code"] = "ADMIN", ["Roles:0:Name"] = "Administrator",
-                ["WSO2ISConfiguration:AuthorizationUri"] = authorizationUri, ["WSO2ISConfiguration:Username"] = "admin", ["WSO2ISConfiguration:Password"] = password
-            }).Build();
-
-        public static string Jwt(string username, string applicationCode)
-        {
-            var json = $"{{\"username\":\"{username}\",\"http://wso2.org/claims/applicationname\":\"{applicationCode}\"}}";
-            return "header." + Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).TrimEnd('=').Replace('+', '-').Replace('/', '_') + ".signature";
-        }
-
-        public static HttpRequest Request(params (string Name, string Value)[] headers)
-        {
-            var context = new DefaultHttpContext();
-            foreach (var (name, value) in headers)
-            {
-                context.Request.Headers[name] = value;
-            }
-            return context.Request;
-        }
+        var json = $$"""
+            {"Users": [{"Id": "{{AliceId}}", "ApplicationId": "{{ApplicationId}}", "UserName": "alice"}, {"ApplicationId": "{{ApplicationId}}", "UserName": "bob"}],
+             "Roles": [{"ApplicationId": "{{ApplicationId}}", "Code": "ADMIN", "Name": "Administrator"}],
+             "WSO2ISConfiguration": {"AuthorizationUri": "{{authorizationUri}}", "Username": "admin", "Password": "{{password}}" } }
+            """;
+        return new ConfigurationBuilder().AddJsonStream(new MemoryStream(Encoding.UTF8.GetBytes(json))).Build();
     }
 
-    public class WSO2HttpRequestHelperTests
+    public static string Jwt(string username, string applicationCode)
     {
-        [Fact]
-        public async Task CurrentUserComesFromTheGatewayJwtAssertion()
-        {
-            var services = new ServiceCollection().RegisterWSO2APIMHttpRequestHelper(TestSetup.Configuration()).BuildServiceProvider();
-            var accessor = services.GetRequiredService<IHttpContextAccessor>();
-            var helper = services.GetRequiredService<IHttpRequestHelper>();
-            var applicationId = Guid.NewGuid();
-            accessor.HttpContext = TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("alice", "APP")), ("X-ApplicationId", applicationId.ToString())).HttpContext;
-
-            var user = await helper.GetCurrentUser();
-
-            Assert.Equal((TestSetup.AliceId, "alice", "APP", applicationId), (user.Id, user.UserName, user.ApplicationCode, user.ApplicationId));
-            accessor.HttpContext = new DefaultHttpContext();
-            Assert.Null(await helper.GetCurrentUser());
-        }
+        var json = $$"""{"username": "{{username}}", "http://wso2.org/claims/applicationname": "{{applicationCode}}"}""";
+        return "header." + Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).TrimEnd('=').Replace('+', '-').Replace('/', '_') + ".signature";
     }
 
-    public class WSO2APIMAuthenticationProviderTests : IDisposable
+    public static HttpRequest Request(params (string Name, string Value)[] headers)
     {
-        public void Dispose() => WSO2APIMAuthenticationProvider.APPCODE_FIXED = null;
-
-        [Fact]
-        public async Task FixedAppCodeReplacesTheClaimAndOtherRequestsGiveNull()
+        var context = new DefaultHttpContext();
+        foreach (var (name, value) in headers)
         {
-            var provider = new ServiceCollection().RegisterWSO2APIMAuthenticationProvider(TestSetup.Configuration(), "FIXED").BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
-
-            var user = await provider.AuthenticateAsync(TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("alice", "APP"))));
-
-            Assert.Equal(("alice", "FIXED", TestSetup.ApplicationId), (user.UserName, user.ApplicationCode, user.ApplicationId));
-            Assert.Null(await provider.AuthenticateAsync(TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("mallory", "APP")))));
-            Assert.Null(await provider.AuthenticateAsync(TestSetup.Request()));
+            context.Request.Headers[name] = value;
         }
+        return context.Request;
+    }
+}
+
+public class WSO2HttpRequestHelperTests
+{
+    [Fact]
+    public async Task CurrentUserComesFromTheGatewayJwtAssertion()
+    {
+        var services = new ServiceCollection().RegisterWSO2APIMHttpRequestHelper(TestSetup.Configuration()).BuildServiceProvider();
+        var accessor = services.GetRequiredService<IHttpContextAccessor>();
+        var helper = services.GetRequiredService<IHttpRequestHelper>();
+        var applicationId = Guid.NewGuid();
+        accessor.HttpContext = TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("alice", "APP")), ("X-ApplicationId", applicationId.ToString())).HttpContext;
+
+        var user = await helper.GetCurrentUser();
+
+        Assert.Equal((TestSetup.AliceId, "alice", "APP", applicationId), (user.Id, user.UserName, user.ApplicationCode, user.ApplicationId));
+        accessor.HttpContext = new DefaultHttpContext();
+        Assert.Null(await helper.GetCurrentUser());
+    }
+}
+
+public class WSO2APIMAuthenticationProviderTests : IDisposable
+{
+    public void Dispose() => WSO2APIMAuthenticationProvider.APPCODE_FIXED = null;
+
+    [Fact]
+    public async Task FixedAppCodeReplacesTheClaimAndOtherRequestsGiveNull()
+    {
+        var provider = new ServiceCollection().RegisterWSO2APIMAuthenticationProvider(TestSetup.Configuration(), "FIXED").BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
+
+        var user = await provider.AuthenticateAsync(TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("alice", "APP"))));
+
+        Assert.Equal(("alice", "FIXED", TestSetup.ApplicationId), (user.UserName, user.ApplicationCode, user.ApplicationId));
+        Assert.Null(await provider.AuthenticateAsync(TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("mallory", "APP")))));
+        Assert.Null(await provider.AuthenticateAsync(TestSetup.Request()));
+    }
+}
+
+public class WSO2ISAuthenticationProviderTests
+{
+    [Fact]
+    public async Task IntrospectedTokenGivesTheUserAndWrongCredentialsThrow()
+    {
+        await using var server = Stubs.WSO2ISServer.Start("http://127.0.0.1:0", "admin", "secret");
+        var uri = server.Urls.Single();
+        var provider = new ServiceCollection().RegisterWSO2ISAuthenticationProvider(TestSetup.Configuration(uri)).BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
+        var token = await new HttpClient().PostAsync(uri + "/oauth2/token", new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "alice" }));
+        var request = TestSetup.Request(("Authorization", "Bearer " + JObject.Parse(await token.Content.ReadAsStringAsync())["access_token"]));
+
+        Assert.Equal(TestSetup.AliceId, (await provider.AuthenticateAsync(request)).Id);
+        Assert.Null(await provider.AuthenticateAsync(TestSetup.Request(("Authorization", "Bearer unknown"))));
+        provider = new ServiceCollection().RegisterWSO2ISAuthenticationProvider(TestSetup.Configuration(uri, "wrong")).BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
+        await Assert.ThrowsAsync<HttpRequestException>(() => provider.AuthenticateAsync(request));
+    }
+}
+
+public class WSO2UserManagementServicesTests
+{
+    private readonly ServiceProvider _services = new ServiceCollection().RegisterWSO2UserManagementServices(TestSetup.Configuration())
+        .BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });
+
+    [Fact]
+    public async Task BearerJwtGivesTheUserAndAnyOtherBearerGivesNull()
+    {
+        var provider = _services.GetServices<IAuthenticationProvider>().OfType<WSO2ISJwtAuthenticationProvider>().Single();
+
+        var user = await provider.AuthenticateAsync(TestSetup.Request(("Authorization", "Bearer " + TestSetup.Jwt("alice", "APP"))));
+
+        Assert.Equal(("alice", "APP"), (user.UserName, user.ApplicationCode));
+        Assert.Null(await provider.AuthenticateAsync(TestSetup.Request(("Authorization", "Bearer opaque-token"))));
     }
 
-    public class WSO2UserManagementServicesTests
+    [Fact]
+    public void UserManagementServicesResolveAsTheWSO2Classes()
     {
-        private readonly ServiceProvider _services = new ServiceCollection().RegisterWSO2UserManagementServices(TestSetup.Configuration())
-            .BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });
+        var scope = _services.CreateScope().ServiceProvider;
 
-        [Fact]
-        public async Task BearerJwtGivesTheUserAndAnyOtherBearerGivesNull()
-        {
-            var provider = _services.GetServices<IAuthenticationProvider>().OfType<WSO2ISJwtAuthenticationProvider>().Single();
+        Assert.IsType<WSO2ISUserService>(scope.GetRequiredService<IUserService>());
+        Assert.IsType<WSO2ISRoleService>(scope.GetRequiredService<IRoleService>());
+        Assert.IsType<WSO2ISRightService>(scope.GetRequiredService<IRightService>());
+        Assert.IsType<WSO2ISUserTokenProvider>(scope.GetRequiredService<IUserTokenProvider>());
+        Assert.Equal(new[] { typeof(WSO2APIMAuthenticationProvider), typeof(WSO2ISAuthenticationProvider), typeof(WSO2ISJwtAuthenticationProvider) },
+            _services.GetServices<IAuthenticationProvider>().Select(provider => provider.GetType()));
+    }
 
-            var user = await provider.AuthenticateAsync(TestSetup.Request(("Authorization", "Bearer " + TestSetup.Jwt("alice", "APP"))));
+    [Fact]
+    public async Task UserAndRoleServicesReachTheConfiguredUsersAndRole()
+    {
+        var scope = _services.CreateScope().ServiceProvider;
+        var users = scope.GetRequiredService<IUserService>();
 
-            Assert.Equal(("alice", "APP"), (user.UserName, user.ApplicationCode));
-            Assert.Null(await provider.AuthenticateAsync(TestSetup.Request(("Authorization", "Bearer opaque-token"))));
-        }
-
-        [Fact]
-        public void UserManagementServicesResolveAsTheWSO2Classes()
-        {
-            var scope = _services.CreateScope().ServiceProvider;
-
-            Assert.IsType<WSO2ISUserService>(scope.GetRequiredService<IUserService>());
-            Assert.IsType<WSO2ISRoleService>(scope.GetRequiredService<IRoleService>());
-            Assert.IsType<WSO2ISRightService>(scope.GetRequiredService<IRightService>());
-            Assert.IsType<WSO2ISUserTokenProvider>(scope.GetRequiredService<IUserTokenProvider>());
-            Assert.Equal(new[] { typeof(WSO2APIMAuthenticationProvider), typeof(WSO2ISAuthenticationProvider), typeof(WSO2ISJwtAuthenticationProvider) },
-                _services.GetServices<IAuthenticationProvider>().Select(provider => provider.GetType()));
-        }
-
-        [Fact]
-        public async Task UserAndRoleServicesReachTheConfiguredUsersAndRole()
-        {
-            var scope = _services.CreateScope().ServiceProvider;
-            var users = scope.GetRequiredService<IUserService>();
-
-            Assert.Equal(new[] { "alice", "bob" }, (await users.ListAllIncludeParentAppAsync(TestSetup.ApplicationId)).Select(user => user.UserName));
-            var page = await users.GetPageAsync(TestSetup.ApplicationId, new UserQueryModel { PageIndex = 2, PageSize = 1 });
-            Assert.Equal(("bob", 2), (page.Items.Single().UserName, page.Total));
-            Assert.Equal(TestSetup.AliceId, (await users.DeleteAsync(TestSetup.ApplicationId, new[] { TestSetup.AliceId }, null)).Single().Id);
-            Assert.Equal("bob", (await users.ListAllAsync(TestSetup.ApplicationId)).Single().UserName);
-            Assert.Equal("Administrator", (await scope.GetRequiredService<IRoleService>().FindRoleAsync(TestSetup.ApplicationId, "ADMIN")).Name);
-        }
+        Assert.Equal(new[] { "alice", "bob" }, (await users.ListAllIncludeParentAppAsync(TestSetup.ApplicationId)).Select(user => user.UserName));
+        var page = await users.GetPageAsync(TestSetup.ApplicationId, new UserQueryModel { PageIndex = 2, PageSize = 1 });
+        Assert.Equal(("bob", 2), (page.Items.Single().UserName, page.Total));
+        Assert.Equal(TestSetup.AliceId, (await users.DeleteAsync(TestSetup.ApplicationId, new[] { TestSetup.AliceId }, null)).Single().Id);
+        Assert.Equal("bob", (await users.ListAllAsync(TestSetup.ApplicationId)).Single().UserName);
+        Assert.Equal("Administrator", (await scope.GetRequiredService<IRoleService>().FindRoleAsync(TestSetup.ApplicationId, "ADMIN")).Name);
     }
 }
