@@ -1,7 +1,4 @@
 // Stand-in for the GALREVAN framework that the WSO2 module plugs into: only the types and members that the module calls.
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using GALREVAN.Framework.Business;
 
@@ -32,18 +29,11 @@ namespace GALREVAN.Framework.ApiUtils.Utils
         Task<RequestUser> GetCurrentUser();
     }
 
-    public class DefaultHttpRequestHelper : IHttpRequestHelper
+    public class DefaultHttpRequestHelper(IHttpContextAccessor httpContextAccessor) : IHttpRequestHelper
     {
-        private readonly IHttpContextAccessor _httpContextAccessor;
-
-        public DefaultHttpRequestHelper(IHttpContextAccessor httpContextAccessor)
-        {
-            _httpContextAccessor = httpContextAccessor;
-        }
-
         public virtual Task<RequestUser> GetCurrentUser()
         {
-            var identity = _httpContextAccessor.HttpContext?.User?.Identity;
+            var identity = httpContextAccessor.HttpContext?.User?.Identity;
             return Task.FromResult(identity?.IsAuthenticated == true ? new RequestUser { UserName = identity.Name } : null);
         }
     }

@@ -1,8 +1,4 @@
 // Stand-in for the GALREVAN identity program's base services, repositories and models, kept in one in-memory store.
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
@@ -49,10 +45,7 @@ namespace GALREVAN.Identity.Business.Authentication
     public interface IUserTokenProvider { }
     public interface IUserClaimsProvider { }
 
-    public class DefaultUserTokenProvider : IUserTokenProvider
-    {
-        public DefaultUserTokenProvider(AuthenticationSettings authenticationSettings, JwtAuthProvider jwtAuthProvider, IUserClaimsProvider userClaimsProvider, IApplicationService applicationService, IRoleService roleService, IRightService rightService, IUserMapRoleService userMapRoleRepository, IRoleHandler roleHandler, IUserAppService userManageAppService, IRightMapUserHandler rightMapUserHandler) { }
-    }
+    public class DefaultUserTokenProvider(AuthenticationSettings authenticationSettings, JwtAuthProvider jwtAuthProvider, IUserClaimsProvider userClaimsProvider, IApplicationService applicationService, IRoleService roleService, IRightService rightService, IUserMapRoleService userMapRoleRepository, IRoleHandler roleHandler, IUserAppService userManageAppService, IRightMapUserHandler rightMapUserHandler) : IUserTokenProvider { }
 }
 
 namespace GALREVAN.Identity.Business.Services
@@ -67,41 +60,28 @@ namespace GALREVAN.Identity.Business.Services
     public interface IRoleAfterSavedInterceptor { }
     public interface IRoleAfterDeletedInterceptor { }
 
-    public class RoleService : IRoleService
+    public class RoleService(IRoleRepository roleRepository, IRightRepository rightRepository, IUserRepository userRepository, IRightMapRoleRepository rightMapRoleRepository, IUserMapRoleService userMapRoleRepository, IEnumerable<IRoleAfterSavedInterceptor> roleAfterSavedInterceptors, IEnumerable<IRoleAfterDeletedInterceptor> roleAfterDeletedInterceptors) : IRoleService
     {
-        private readonly IRoleRepository _roleRepository;
-
-        public RoleService(IRoleRepository roleRepository, IRightRepository rightRepository, IUserRepository userRepository, IRightMapRoleRepository rightMapRoleRepository, IUserMapRoleService userMapRoleRepository, IEnumerable<IRoleAfterSavedInterceptor> roleAfterSavedInterceptors, IEnumerable<IRoleAfterDeletedInterceptor> roleAfterDeletedInterceptors)
-        {
-            _roleRepository = roleRepository;
-        }
-
-        public virtual Task<RoleModel> FindRoleAsync(Guid applicationId, string roleCode) => _roleRepository.FindAsync(applicationId, roleCode);
+        public virtual Task<RoleModel> FindRoleAsync(Guid applicationId, string roleCode) => roleRepository.FindAsync(applicationId, roleCode);
     }
 
-    public class UserService : IUserService
+    public class UserService(IUserRepository userRepository, IUserMapRoleService userMapRoleRepository, IUserAppService userAppService, IAspNetUserLoginRepository aspNetUserLoginRepository, ITwoFactorAuthenticationResolver twoFactorAuthenticationResolver, IEnumerable<IUserBeforeSaveInterceptor> userBeforeSaveInterceptors, IEnumerable<IUserAfterDeletedInterceptor> userAfterDeletedInterceptors, IEnumerable<IUserAfterSavedInterceptor> userAfterSavedInterceptors, IConfiguration configuration, ILogger logger) : IUserService
     {
-        private readonly IUserRepository _userRepository;
 
-        public UserService(IUserRepository userRepository, IUserMapRoleService userMapRoleRepository, IUserAppService userAppService, IAspNetUserLoginRepository aspNetUserLoginRepository, ITwoFactorAuthenticationResolver twoFactorAuthenticationResolver, IEnumerable<IUserBeforeSaveInterceptor> userBeforeSaveInterceptors, IEnumerable<IUserAfterDeletedInterceptor> userAfterDeletedInterceptors, IEnumerable<IUserAfterSavedInterceptor> userAfterSavedInterceptors, IConfiguration configuration, ILogger logger)
-        {
-            _userRepository = userRepository;
-        }
-
-        public virtual Task<IEnumerable<IdmUser>> ListAllAsync(Guid applicationId) => _userRepository.ListAsync(applicationId);
+        public virtual Task<IEnumerable<IdmUser>> ListAllAsync(Guid applicationId) => userRepository.ListAsync(applicationId);
 
         public virtual Task<IEnumerable<IdmUser>> ListAllIncludeParentAppAsync(Guid applicationId) => ListAllAsync(applicationId);
 
         public virtual async Task<Pagination<IdmUser>> GetPageAsync(Guid applicationId, UserQueryModel query)
         {
-            var users = (await _userRepository.ListAsync(applicationId)).OrderBy(u => u.UserName).ToList();
+            var users = (await userRepository.ListAsync(applicationId)).OrderBy(u => u.UserName).ToList();
             return new Pagination<IdmUser> { Items = users.Skip((query.PageIndex - 1) * query.PageSize).Take(query.PageSize), Total = users.Count };
         }
 
         public virtual async Task<IEnumerable<IdmUser>> DeleteAsync(Guid applicationId, IEnumerable<Guid> userIds, RequestUser actor)
         {
-            var users = (await _userRepository.ListAsync(applicationId)).Where(u => userIds.Contains(u.Id)).ToList();
-            await _userRepository.DeleteAsync(users);
+            var users = (await userRepository.ListAsync(applicationId)).Where(u => userIds.Contains(u.Id)).ToList();
+            await userRepository.DeleteAsync(users);
             return users;
         }
     }
@@ -133,21 +113,12 @@ namespace GALREVAN.Identity.Business
         Task<IEnumerable<IdmUser>> DeleteAsync(Guid applicationId, IEnumerable<Guid> userIds, RequestUser actor);
     }
 
-    public class RightService : IRightService
-    {
-        public RightService(IRightRepository rightRepository, IRoleRepository roleRepository, IRightMapRoleRepository rightMapRoleRepository, IUserMapRoleService userMapRoleRepository) { }
-    }
+    public class RightService(IRightRepository rightRepository, IRoleRepository roleRepository, IRightMapRoleRepository rightMapRoleRepository, IUserMapRoleService userMapRoleRepository) : IRightService { }
 
-    public class InMemoryIdentityStore : IUserRepository, IRoleRepository, IRightRepository, IRightMapRoleRepository, IUserMapRoleService, IAspNetUserLoginRepository, ITwoFactorAuthenticationResolver, IUserClaimsProvider, IUserAppService, IApplicationService, IRoleHandler, IRightMapUserHandler
+    public class InMemoryIdentityStore(IConfiguration configuration) : IUserRepository, IRoleRepository, IRightRepository, IRightMapRoleRepository, IUserMapRoleService, IAspNetUserLoginRepository, ITwoFactorAuthenticationResolver, IUserClaimsProvider, IUserAppService, IApplicationService, IRoleHandler, IRightMapUserHandler
     {
-        private readonly List<IdmUser> _users;
-        private readonly List<RoleModel> _roles;
-
-        public InMemoryIdentityStore(IConfiguration configuration)
-        {
-            _users = configuration.GetSection("Users").Get<List<IdmUser>>() ?? new List<IdmUser>();
-            _roles = configuration.GetSection("Roles").Get<List<RoleModel>>() ?? new List<RoleModel>();
-        }
+        private readonly List<IdmUser> _users = configuration.GetSection("Users").Get<List<IdmUser>>() ?? new List<IdmUser>();
+        private readonly List<RoleModel> _roles = configuration.GetSection("Roles").Get<List<RoleModel>>() ?? new List<RoleModel>();
 
         public Task<IEnumerable<IdmUser>> ListAsync(Guid applicationId) => Task.FromResult<IEnumerable<IdmUser>>(_users.Where(u => u.ApplicationId == applicationId).ToList());
 

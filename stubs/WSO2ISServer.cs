@@ -1,5 +1,4 @@
 // Stand-in for the WSO2 Identity Server: issues access tokens at /oauth2/token and introspects them at /oauth2/introspect.
-using System;
 using System.Collections.Concurrent;
 using System.Text;
 using Microsoft.AspNetCore.Builder;

@@ -11,6 +11,7 @@ using GALREVAN.Identity.WSO2IS.Business;
 using GALREVAN.Identity.WSO2IS.Business.Authentication;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Security.Tests.TestSetup;
 
 namespace Security.Tests;
 
@@ -36,12 +37,12 @@ public static class TestSetup
 
     public static HttpRequest Request(params (string Name, string Value)[] headers)
     {
-        var context = new DefaultHttpContext();
+        var request = new DefaultHttpContext().Request;
         foreach (var (name, value) in headers)
         {
-            context.Request.Headers[name] = value;
+            request.Headers[name] = value;
         }
-        return context.Request;
+        return request;
     }
 }
 
@@ -50,15 +51,15 @@ public class WSO2HttpRequestHelperTests
     [Fact]
     public async Task CurrentUserComesFromTheGatewayJwtAssertion()
     {
-        var services = new ServiceCollection().RegisterWSO2APIMHttpRequestHelper(TestSetup.Configuration()).BuildServiceProvider();
+        var services = new ServiceCollection().RegisterWSO2APIMHttpRequestHelper(Configuration()).BuildServiceProvider();
         var accessor = services.GetRequiredService<IHttpContextAccessor>();
         var helper = services.GetRequiredService<IHttpRequestHelper>();
         var applicationId = Guid.NewGuid();
-        accessor.HttpContext = TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("alice", "APP")), ("X-ApplicationId", applicationId.ToString())).HttpContext;
+        accessor.HttpContext = Request(("X-JWT-Assertion", Jwt("alice", "APP")), ("X-ApplicationId", applicationId.ToString())).HttpContext;
 
         var user = await helper.GetCurrentUser();
 
-        Assert.Equal((TestSetup.AliceId, "alice", "APP", applicationId), (user.Id, user.UserName, user.ApplicationCode, user.ApplicationId));
+        Assert.Equal((AliceId, "alice", "APP", applicationId), (user.Id, user.UserName, user.ApplicationCode, user.ApplicationId));
         accessor.HttpContext = new DefaultHttpContext();
         Assert.Null(await helper.GetCurrentUser());
     }
@@ -71,13 +72,13 @@ public class WSO2APIMAuthenticationProviderTests : IDisposable
     [Fact]
     public async Task FixedAppCodeReplacesTheClaimAndOtherRequestsGiveNull()
     {
-        var provider = new ServiceCollection().RegisterWSO2APIMAuthenticationProvider(TestSetup.Configuration(), "FIXED").BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
+        var provider = new ServiceCollection().RegisterWSO2APIMAuthenticationProvider(Configuration(), "FIXED").BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
 
-        var user = await provider.AuthenticateAsync(TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("alice", "APP"))));
+        var user = await provider.AuthenticateAsync(Request(("X-JWT-Assertion", Jwt("alice", "APP"))));
 
         Assert.Equal(("alice", "FIXED", TestSetup.ApplicationId), (user.UserName, user.ApplicationCode, user.ApplicationId));
-        Assert.Null(await provider.AuthenticateAsync(TestSetup.Request(("X-JWT-Assertion", TestSetup.Jwt("mallory", "APP")))));
-        Assert.Null(await provider.AuthenticateAsync(TestSetup.Request()));
+        Assert.Null(await provider.AuthenticateAsync(Request(("X-JWT-Assertion", Jwt("mallory", "APP")))));
+        Assert.Null(await provider.AuthenticateAsync(Request()));
     }
 }
 
@@ -88,20 +89,19 @@ public class WSO2ISAuthenticationProviderTests
     {
         await using var server = Stubs.WSO2ISServer.Start("http://127.0.0.1:0", "admin", "secret");
         var uri = server.Urls.Single();
-        var provider = new ServiceCollection().RegisterWSO2ISAuthenticationProvider(TestSetup.Configuration(uri)).BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
-        var token = await new HttpClient().PostAsync(uri + "/oauth2/token", new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "alice" }));
-        var request = TestSetup.Request(("Authorization", "Bearer " + JObject.Parse(await token.Content.ReadAsStringAsync())["access_token"]));
+        IAuthenticationProvider Provider(string password) => new ServiceCollection().RegisterWSO2ISAuthenticationProvider(Configuration(uri, password)).BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
+        var token = await new HttpClient().PostAsync(uri + "/oauth2/token", new StringContent("username=alice", null, "application/x-www-form-urlencoded"));
+        var request = Request(("Authorization", "Bearer " + JObject.Parse(await token.Content.ReadAsStringAsync())["access_token"]));
 
-        Assert.Equal(TestSetup.AliceId, (await provider.AuthenticateAsync(request)).Id);
-        Assert.Null(await provider.AuthenticateAsync(TestSetup.Request(("Authorization", "Bearer unknown"))));
-        provider = new ServiceCollection().RegisterWSO2ISAuthenticationProvider(TestSetup.Configuration(uri, "wrong")).BuildServiceProvider().GetRequiredService<IAuthenticationProvider>();
-        await Assert.ThrowsAsync<HttpRequestException>(() => provider.AuthenticateAsync(request));
+        Assert.Equal(AliceId, (await Provider("secret").AuthenticateAsync(request)).Id);
+        Assert.Null(await Provider("secret").AuthenticateAsync(Request(("Authorization", "Bearer unknown"))));
+        await Assert.ThrowsAsync<HttpRequestException>(() => Provider("wrong").AuthenticateAsync(request));
     }
 }
 
 public class WSO2UserManagementServicesTests
 {
-    private readonly ServiceProvider _services = new ServiceCollection().RegisterWSO2UserManagementServices(TestSetup.Configuration())
+    private readonly ServiceProvider _services = new ServiceCollection().RegisterWSO2UserManagementServices(Configuration())
         .BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });
 
     [Fact]
@@ -109,10 +109,10 @@ public class WSO2UserManagementServicesTests
     {
         var provider = _services.GetServices<IAuthenticationProvider>().OfType<WSO2ISJwtAuthenticationProvider>().Single();
 
-        var user = await provider.AuthenticateAsync(TestSetup.Request(("Authorization", "Bearer " + TestSetup.Jwt("alice", "APP"))));
+        var user = await provider.AuthenticateAsync(Request(("Authorization", "Bearer " + Jwt("alice", "APP"))));
 
         Assert.Equal(("alice", "APP"), (user.UserName, user.ApplicationCode));
-        Assert.Null(await provider.AuthenticateAsync(TestSetup.Request(("Authorization", "Bearer opaque-token"))));
+        Assert.Null(await provider.AuthenticateAsync(Request(("Authorization", "Bearer opaque-token"))));
     }
 
     [Fact]
@@ -137,7 +137,7 @@ public class WSO2UserManagementServicesTests
         Assert.Equal(new[] { "alice", "bob" }, (await users.ListAllIncludeParentAppAsync(TestSetup.ApplicationId)).Select(user => user.UserName));
         var page = await users.GetPageAsync(TestSetup.ApplicationId, new UserQueryModel { PageIndex = 2, PageSize = 1 });
         Assert.Equal(("bob", 2), (page.Items.Single().UserName, page.Total));
-        Assert.Equal(TestSetup.AliceId, (await users.DeleteAsync(TestSetup.ApplicationId, new[] { TestSetup.AliceId }, null)).Single().Id);
+        Assert.Equal(AliceId, (await users.DeleteAsync(TestSetup.ApplicationId, new[] { AliceId }, null)).Single().Id);
         Assert.Equal("bob", (await users.ListAllAsync(TestSetup.ApplicationId)).Single().UserName);
         Assert.Equal("Administrator", (await scope.GetRequiredService<IRoleService>().FindRoleAsync(TestSetup.ApplicationId, "ADMIN")).Name);
     }
