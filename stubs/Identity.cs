@@ -67,7 +67,6 @@ namespace GALREVAN.Identity.Business.Services
 
     public class UserService(IUserRepository userRepository, IUserMapRoleService userMapRoleRepository, IUserAppService userAppService, IAspNetUserLoginRepository aspNetUserLoginRepository, ITwoFactorAuthenticationResolver twoFactorAuthenticationResolver, IEnumerable<IUserBeforeSaveInterceptor> userBeforeSaveInterceptors, IEnumerable<IUserAfterDeletedInterceptor> userAfterDeletedInterceptors, IEnumerable<IUserAfterSavedInterceptor> userAfterSavedInterceptors, IConfiguration configuration, ILogger logger) : IUserService
     {
-
         public virtual Task<IEnumerable<IdmUser>> ListAllAsync(Guid applicationId) => userRepository.ListAsync(applicationId);
 
         public virtual Task<IEnumerable<IdmUser>> ListAllIncludeParentAppAsync(Guid applicationId) => ListAllAsync(applicationId);
