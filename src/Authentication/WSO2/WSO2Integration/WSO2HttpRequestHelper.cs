@@ -20,7 +20,7 @@ namespace GALREVAN.Authentication.WSO2.WSO2Integration
         public override async Task<RequestUser> GetCurrentUser()
         {
             var request = _httpContextAccessor?.HttpContext?.Request;
-            if (request.Headers.TryGetValue("X-JWT-Assertion", out var jwtToken)) {
+            if (request != null && request.Headers.TryGetValue("X-JWT-Assertion", out var jwtToken)) {
                 var claimsFromJwt = WSO2Claims.FromJwt(jwtToken);
                 var username = claimsFromJwt.UserName;
                 var applicationCode = claimsFromJwt.ApplicationCode;
