@@ -18,12 +18,11 @@ namespace GALREVAN.Identity.WSO2IS.Business
 
         public static WSO2Claims FromJwt(string jwtToken)
         {
-            var jwtPayload = jwtToken.ToString().Split(".")[1].Replace('-', '+').Replace('_', '/');
+            var jwtPayload = jwtToken.Split(".")[1].Replace('-', '+').Replace('_', '/');
             jwtPayload = jwtPayload.PadRight(jwtPayload.Length + (4 - jwtPayload.Length % 4) % 4, '=');
             var jwtBytes = Convert.FromBase64String(jwtPayload);
             var jwtPayloadStr = Encoding.UTF8.GetString(jwtBytes);
-            var claimsFromJwt = JsonConvert.DeserializeObject<WSO2Claims>(jwtPayloadStr);
-            return claimsFromJwt;
+            return JsonConvert.DeserializeObject<WSO2Claims>(jwtPayloadStr);
         }
     }
 
